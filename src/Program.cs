@@ -86,7 +86,7 @@ builder.WebHost.ConfigureKestrel((context, serverOptions) =>
 
 // log
 {
-    var logDir = Services.QueryService.DefaultServiceLogPath;
+    var logDir = QueryService.DefaultServiceLogPath;
 
     Log.Logger = new LoggerConfiguration()
         .WriteTo.File(System.IO.Path.Combine(logDir, "service.log"),

@@ -1,0 +1,6 @@
+namespace PortService
+{
+    public class Lib
+    {
+    }
+}
