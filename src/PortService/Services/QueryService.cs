@@ -210,6 +210,10 @@ namespace PortService.Services
                 case "sethost":
                 {
                     var address = message.GetValue("address");
+                    if (store.TryGetValue(store_name, out var dll))
+                    {
+                        dll?.GetType()?.GetMethod("SetHost")?.Invoke(dll, new object[]{ address });
+                    }
                     return new Dictionary<string,string>{
                         { "result", "ok" },
                         { "message", "i'm here" }                        
@@ -907,7 +911,7 @@ namespace PortService.Services
                                             if (store.Remove(store_name))
                                             {
                                                 return new Dictionary<string, string>{
-                                                    { "result", "failed" },
+                                                    { "result", "ok" },
                                                     { "message", r}
                                                 }; 
                                             }
