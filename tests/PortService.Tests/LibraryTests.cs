@@ -1,3 +1,4 @@
+using static PortService.Tests.ServiceProcess;
 using Xunit;
 
 namespace PortService.Tests
@@ -13,11 +14,6 @@ namespace PortService.Tests
             var answer = service.Send("api-name", "calllibrary", "path", LibraryPath, "store", "dev", "address", "host1").Result;
             Assert.Equal("ok", answer["result"]);
             return service;
-        }
-
-        static void AssertAnswer(string result, string message, Dictionary<string, string> answer)
-        {
-            Assert.Equal(new Dictionary<string, string> { { "result", result }, { "message", message } }, answer);
         }
 
         [Fact]

@@ -2,10 +2,9 @@ using System.Diagnostics;
 using System.Net.Sockets;
 using System.Text.Json;
 using Grpc.Net.Client;
-using PortService;
 using Xunit;
 
-[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace PortService.Tests
 {
@@ -75,6 +74,11 @@ namespace PortService.Tests
             Assert.True(await call.ResponseStream.MoveNext(CancellationToken.None));
             Assert.Equal("test", call.ResponseStream.Current.Key);
             return JsonSerializer.Deserialize<Dictionary<string, string>>(call.ResponseStream.Current.Message)!;
+        }
+
+        public static void AssertAnswer(string result, string message, Dictionary<string, string> answer)
+        {
+            Assert.Equal(new Dictionary<string, string> { { "result", result }, { "message", message } }, answer);
         }
 
         public bool Exited(int seconds)

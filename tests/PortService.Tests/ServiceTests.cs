@@ -1,5 +1,5 @@
 using System.Net;
-using PortService;
+using static PortService.Tests.ServiceProcess;
 using Xunit;
 
 namespace PortService.Tests
@@ -10,16 +10,14 @@ namespace PortService.Tests
         public async Task AreYouThereAnswersImHere()
         {
             using var service = new ServiceProcess();
-            var answer = await service.Send("api-name", "areyouthere");
-            Assert.Equal(new Dictionary<string, string> { { "result", "ok" }, { "message", "i'm here" } }, answer);
+            AssertAnswer("ok", "i'm here", await service.Send("api-name", "areyouthere"));
         }
 
         [Fact]
         public async Task UnknownApiNameIsNotSupported()
         {
             using var service = new ServiceProcess();
-            var answer = await service.Send("api-name", "nosuchapi");
-            Assert.Equal(new Dictionary<string, string> { { "result", "failed" }, { "message", "not support nosuchapi" } }, answer);
+            AssertAnswer("failed", "not support nosuchapi", await service.Send("api-name", "nosuchapi"));
         }
 
         [Fact]
