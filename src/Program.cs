@@ -40,8 +40,8 @@ if (args != null
             if (systemPath != null
                 && systemPath != "")
             {
-                // Removes every occurrence of the folder text but keeps the separators around it.
-                systemPath = systemPath.Replace(AppContext.BaseDirectory, "");
+                // Empties every entry that is the folder but keeps the separators around it.
+                systemPath = String.Join(";", systemPath.Split(';').Select(entry => entry == AppContext.BaseDirectory ? "" : entry));
             }
 
             Environment.SetEnvironmentVariable("Path", systemPath, EnvironmentVariableTarget.Machine);

@@ -1,6 +1,6 @@
 // Stand-in for the device libraries that PortService loads with "calllibrary": no real device is
-// here, so the helper keeps in memory what the calls set and answers from it. calllibrary creates
-// every type in this assembly, so each one has a public parameterless constructor.
+// here, so the helper keeps in memory what the calls set and answers from it. Like a real library,
+// it holds a type that calllibrary cannot create: the static class Lists.
 using System.Text.Json;
 
 namespace DeviceLibrary
@@ -13,6 +13,14 @@ namespace DeviceLibrary
     [Library]
     public class Device
     {
+    }
+
+    public static class Lists
+    {
+        public static string Join<T>(IEnumerable<T> items)
+        {
+            return string.Join(",", items);
+        }
     }
 
     public class Helper : IDisposable
@@ -56,12 +64,12 @@ namespace DeviceLibrary
         public string GetGetMessages(string name)
         {
             string value;
-            return messages.TryGetValue(name, out value) ? $"{name}={value}" : string.Join(",", messages);
+            return messages.TryGetValue(name, out value) ? $"{name}={value}" : Lists.Join(messages);
         }
 
         public string GetSetMessages(string name)
         {
-            return string.Join(",", messages.Keys);
+            return Lists.Join(messages.Keys);
         }
 
         public string GetMappingMessages(string name)
@@ -71,12 +79,12 @@ namespace DeviceLibrary
             {
                 mapping.Add($"{message}:{mapping.Count}");
             }
-            return string.Join(",", mapping);
+            return Lists.Join(mapping);
         }
 
         public string GetEnumCodeList(string name)
         {
-            return string.Join(",", new SortedSet<string>(messages.Values));
+            return Lists.Join(new SortedSet<string>(messages.Values));
         }
 
         public string CallSetMessage(string message, string setvalue)

@@ -6,12 +6,22 @@ namespace PortService.Tests
     /// <summary>The actions on a library that calllibrary loaded, here the stand-in device library.</summary>
     public class LibraryTests
     {
-        static readonly string LibraryPath = ServiceProcess.BuiltPath(Path.Combine("stubs", "DeviceLibrary"), "DeviceLibrary.dll");
+        static readonly string BuiltLibraryPath = ServiceProcess.BuiltPath(Path.Combine("stubs", "DeviceLibrary"), "DeviceLibrary.dll");
+        static readonly string LibraryPath = ServiceProcess.BuiltPath("src", "DeviceLibrary.dll");
+
+        static LibraryTests()
+        {
+            File.Copy(BuiltLibraryPath, LibraryPath, true);
+        }
 
         static ServiceProcess Loaded()
         {
             var service = new ServiceProcess();
             var answer = service.Send("api-name", "calllibrary", "path", LibraryPath, "store", "dev", "address", "host1").Result;
+            if (answer["result"] != "ok")
+            {
+                service.Dispose();
+            }
             Assert.Equal("ok", answer["result"]);
             return service;
         }
@@ -22,8 +32,9 @@ namespace PortService.Tests
             using var service = Loaded();
             AssertAnswer("ok", "exists dev", await service.Send("api-name", "exists", "store", "dev"));
             AssertAnswer("ok", "dev", await service.Send("api-name", "getlist"));
-            var missing = Path.Combine(service.DataHome, "missing.dll");
+            var missing = ServiceProcess.BuiltPath("src", "missing.dll");
             AssertAnswer("failed", "not exists:" + missing, await service.Send("api-name", "calllibrary", "path", missing, "store", "other"));
+            AssertAnswer("failed", "not exists:" + BuiltLibraryPath, await service.Send("api-name", "calllibrary", "path", BuiltLibraryPath, "store", "other"));
         }
 
         [Fact]
@@ -99,7 +110,8 @@ namespace PortService.Tests
             await service.Send("api-name", "loadmodel", "store", "dev", "modelname", "m1");
             await service.Send("api-name", "run", "store", "dev", "key", "k1");
             AssertAnswer("ok", " ", await service.Send("api-name", "destroylibrary", "store", "dev"));
-            AssertAnswer("failed", " ", await service.Send("api-name", "destroylibrary", "store", "dev"));
+            AssertAnswer("ok", "already destroy", await service.Send("api-name", "destroylibrary", "store", "dev"));
+            await service.Send("api-name", "calllibrary", "path", LibraryPath, "store", "dev");
             await service.Send("api-name", "callmethod", "store", "dev", "session", "s1", "jsonargs", "{}");
             AssertAnswer("ok", "s1 terminated after 1 calls", await service.Send("api-name", "remove", "store", "dev", "session", "s1"));
             AssertAnswer("failed", "not exists:dev", await service.Send("api-name", "exists", "store", "dev"));

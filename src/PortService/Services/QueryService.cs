@@ -83,12 +83,12 @@ namespace PortService.Services
         }
         const int store_size = 255;
         const string logsource = "portservice";
-        static Dictionary<string,object> store = new Dictionary<string, object>(store_size);
+        static IDictionary<string,object> store = new System.Collections.Concurrent.ConcurrentDictionary<string, object>(Environment.ProcessorCount, store_size);
         Dictionary<string, Lib> dllptrs = new Dictionary<string, Lib>();
         Mutex m_mutext = new Mutex();
         DateTime recvtime { get; set; } = DateTime.Now;
         List<string> opened_mmap = new List<string>();
-        readonly object _lock = new object();
+        static readonly object _lock = new object();
 
         public QueryService()
         {
@@ -156,7 +156,7 @@ namespace PortService.Services
                     }
                 });
                 task.Wait();
-                responseStream.WriteAsync(resp);
+                responseStream.WriteAsync(resp).Wait();
             }
             catch (Exception ex)
             {         
@@ -297,7 +297,7 @@ namespace PortService.Services
                         if(dll != null)
                         {                            
                             var v=dll?.GetType()?.GetMethod("GetMemoryData")?.Invoke(dll,new object[]{store_name,message.GetValue("key")});                            
-                            if(v as string != string.Empty)
+                            if(v != null && v as string != string.Empty)
                             {
                                 result = new Dictionary<string,string>{
                                     { "result", "ok" },
@@ -437,7 +437,9 @@ namespace PortService.Services
                 {
                     var dll_path = message.GetPath("path");
                     Log.Information("[READ]" + dll_path);
-                    if(System.IO.File.Exists(dll_path))
+                    /* libraries load only from the service's own folder */
+                    if(dll_path.StartsWith(AppContext.BaseDirectory, OperatingSystem.IsWindows() ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal)
+                        && System.IO.File.Exists(dll_path))
                     {
                         Log.Information("Assembly LoadFrom : " + dll_path);
                         Assembly? assembly = Assembly.LoadFrom(dll_path);
@@ -459,7 +461,15 @@ namespace PortService.Services
                         bool success = false;                        
                         foreach(Type t in types)
                         {
-                            object? instance= Activator.CreateInstance(t);
+                            object? instance = null;
+                            try
+                            {
+                                instance = Activator.CreateInstance(t);
+                            }
+                            catch(Exception)
+                            {
+                                /* a type that cannot be created, such as an interface or a static class, holds no library */
+                            }
                             if (instance != null)
                             {
                                 /* if library has library attribute */
@@ -527,6 +537,7 @@ namespace PortService.Services
                                         if (val.ToString() == "ok")
                                         {
                                             opened_mmap.Remove(store_name);
+                                            store.Remove(store_name);
                                             return new Dictionary<string, string>{
                                                 { "result", "ok" },
                                                 { "message", " " }
