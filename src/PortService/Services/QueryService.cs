@@ -85,7 +85,7 @@ namespace PortService.Services
         const string logsource = "portservice";
         static IDictionary<string,object> store = new System.Collections.Concurrent.ConcurrentDictionary<string, object>(Environment.ProcessorCount, store_size);
         Dictionary<string, Lib> dllptrs = new Dictionary<string, Lib>();
-        Mutex m_mutext = new Mutex();
+        Mutex m_mutex = new Mutex();
         DateTime recvtime { get; set; } = DateTime.Now;
         List<string> opened_mmap = new List<string>();
         static readonly object _lock = new object();
@@ -98,13 +98,13 @@ namespace PortService.Services
         { 
             get
             {
-                m_mutext.WaitOne();
+                m_mutex.WaitOne();
                 try{
                     var t = (DateTime.Now - recvtime);
                     return t.TotalSeconds;
                 }
                 finally{
-                    m_mutext.ReleaseMutex();
+                    m_mutex.ReleaseMutex();
                 }
             }
         }
@@ -146,9 +146,9 @@ namespace PortService.Services
                                 }
                                 else{
                                     /* update receive heartbeat time */
-                                    m_mutext.WaitOne();
+                                    m_mutex.WaitOne();
                                     recvtime = DateTime.Now;
-                                    m_mutext.ReleaseMutex();
+                                    m_mutex.ReleaseMutex();
                                 }                                                                
                                 
                             }
