@@ -174,7 +174,6 @@ namespace PortService.Services
             {
                 while (await requestStream.MoveNext(context.CancellationToken))
                 {
-                    StreamBeatRequest request = requestStream.Current;
                     StreamBeatResponse response = new StreamBeatResponse();                    
                     await responseStream.WriteAsync(response);
                 }                
